@@ -1,0 +1,13 @@
+namespace Euphony.Player.Players
+{
+	/// <summary>
+	/// Winamp
+	/// </summary>
+	public class PWinamp : SlashAddPlayerBase
+	{
+		public override string GetName()
+		{
+			return "Winamp";
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace Euphony.Settings
+{
+	public enum EuphonyMenuItemType
+	{
+		SEPARATOR,
+		PLUGIN
+	}
+}
