@@ -1,6 +1,5 @@
 using System;
 using EuphonyApi;
-using EuphonyApi.Events;
 
 namespace Euphony
 {

@@ -162,7 +162,7 @@ namespace Euphony
 										 NLog.LogManager.GetLogger("plugin_" + shortName),
 										 _pluginFile.FullName,
 										 _pluginFile.Directory.FullName,
-										 _pluginFile.Directory.FullName + @"\settings.xml" });
+										 Path.Combine(_pluginFile.Directory.FullName, "settings.xml") });
 				}
 				catch (Exception ex)
 				{

@@ -1,5 +1,4 @@
 using System.Data;
-using Euphony.Settings.SettingsTableAdapters;
 using System;
 using System.IO;
 
@@ -12,7 +11,7 @@ namespace Euphony.Settings
 		public SettingsWrapper()
 			: base()
 		{
-			_filename = Euphony.Core.Instance.InstallPath + "\\settings.xml";
+			_filename = Path.Combine(Euphony.Core.Instance.InstallPath, "settings.xml");
 		}
 
 		public void Load()

@@ -23,9 +23,8 @@ namespace Euphony
     using Euphony.Presentation;
     using Euphony.Settings;
 
-    using Euphony.Settings.settings;
+    using static Euphony.Settings.settings;
 
-    using Euphony.Properties;
 
 
     using System.Runtime.Remoting;
@@ -209,7 +208,7 @@ namespace Euphony
 	    public void ReloadMusic()
 	    {
 		    // delete all cache files
-		    DirectoryInfo dir = new DirectoryInfo(this.InstallPath + @"\cache\");
+		    DirectoryInfo dir = new DirectoryInfo(Path.Combine(this.InstallPath, "cache"));
 		    foreach (FileInfo fi in dir.GetFiles())
 		    {
 			    fi.Delete();
@@ -261,7 +260,7 @@ namespace Euphony
 		    get
 		    {
 			    string loc = this.Location;
-			    return loc.Substring(0, loc.LastIndexOf(@"\") );
+			    return loc.Substring(0, loc.LastIndexOf(Path.DirectorySeparatorChar) );
 		    }
 	    }
 	
@@ -449,9 +448,9 @@ namespace Euphony
 			_commandLineHandler = new CommandLineHandler();
 			
 			_pluginLoader = new PluginLoader(_pluginProxies);
-			_iconIdle = LoadIcon(Instance.InstallPath + @"\icons\euphony_idle.ico");
-			_iconBusy = LoadIcon(Instance.InstallPath + @"\icons\euphony_busy.ico");
-			_iconAck = LoadIcon(Instance.InstallPath + @"\icons\euphony_ack.ico");
+			_iconIdle = LoadIcon(Path.Combine(Instance.InstallPath, "icons", "euphony_idle.ico"));
+			_iconBusy = LoadIcon(Path.Combine(Instance.InstallPath, "icons", "euphony_busy.ico"));
+			_iconAck = LoadIcon(Path.Combine(Instance.InstallPath, "icons", "euphony_ack.ico"));
 
 
 			_gui = new Gui(this._commandLineHandler);
@@ -502,7 +501,7 @@ namespace Euphony
 				throw new Exception( "remotingserver.config could not be found. have a nice day." );
 			}
 			
-			string con = Instance.InstallPath + "\\remotingserver.config";
+			string con = Path.Combine(Instance.InstallPath, "remotingserver.config");
 
 			Interprocess.CommandLineHandlerInstance = _commandLineHandler;
 			RemotingConfiguration.Configure( con );

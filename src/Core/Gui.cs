@@ -8,7 +8,7 @@ namespace Euphony
 
 	using EuphonyApi;
     using Euphony.Settings;
-    using Euphony.Settings.settings;
+    using static Euphony.Settings.settings;
 
 	public class Gui : System.Windows.Forms.Form, IGui
 	{

@@ -49,11 +49,11 @@ namespace Euphony.Xml
 			}
 			else
 			{
-				album.Resource = new FileInfo( album.Directory.FullName + "\\" + reader.GetAttribute( "playlist" ) );
+				album.Resource = new FileInfo( album.Directory.FullName + Path.DirectorySeparatorChar + reader.GetAttribute( "playlist" ) );
 			}
 			if (album.Resource == null)
 			{
-				album.Resource = new FileInfo( album.Directory.FullName + "\\" + album.Artist + " - " + album.Title + ".m3u" );
+				album.Resource = new FileInfo( album.Directory.FullName + Path.DirectorySeparatorChar + album.Artist + " - " + album.Title + ".m3u" );
 			}
 
 			while (reader.Read())
@@ -97,7 +97,7 @@ namespace Euphony.Xml
 				{
 					if (cd.Resource == null)
 					{
-						cd.Resource = new System.IO.FileInfo( album.Directory.FullName + "\\" + album.Artist + " - " + album.Title + " (" + ((DirectoryInfo)cd.GetProperty( "__temp_directory" ).Value).Name + ").m3u" );
+						cd.Resource = new System.IO.FileInfo( album.Directory.FullName + Path.DirectorySeparatorChar + album.Artist + " - " + album.Title + " (" + ((DirectoryInfo)cd.GetProperty( "__temp_directory" ).Value).Name + ").m3u" );
 					}
 				}
 			}
@@ -224,7 +224,7 @@ namespace Euphony.Xml
 					picture.Name = reader.GetAttribute( "name" );
 					picture.SetProperty( new StaticProperty( "width", (reader.GetAttribute( "width" ) == null ? 0 : int.Parse( reader.GetAttribute( "width" ) )) ) );
 					picture.SetProperty( new StaticProperty( "height", (reader.GetAttribute( "height" ) == null ? 0 : int.Parse( reader.GetAttribute( "height" ) )) ) );
-					picture.Resource = new System.IO.FileInfo( (album.Directory.FullName + "\\" + reader.GetAttribute( "filename" )) );
+					picture.Resource = new System.IO.FileInfo( (album.Directory.FullName + Path.DirectorySeparatorChar + reader.GetAttribute( "filename" )) );
 
 					album.AddPicture( picture );
 				}
@@ -250,9 +250,9 @@ namespace Euphony.Xml
 			}
 			else
 			{
-				cd.Resource = new System.IO.FileInfo( (album.Directory.FullName + "\\" + reader.GetAttribute( "playlist" ))   );
+				cd.Resource = new System.IO.FileInfo( (album.Directory.FullName + Path.DirectorySeparatorChar + reader.GetAttribute( "playlist" ))   );
 			}
-			cd.SetProperty( new EuphonyApi.Music.Property( "__temp_directory", new DirectoryInfo( album.Directory.FullName + (reader.GetAttribute( "directoryname" ) == null ? "" : ("\\" + reader.GetAttribute( "directoryname" )) ) ) ) );
+			cd.SetProperty( new EuphonyApi.Music.Property( "__temp_directory", new DirectoryInfo( album.Directory.FullName + (reader.GetAttribute( "directoryname" ) == null ? "" : (Path.DirectorySeparatorChar + reader.GetAttribute( "directoryname" )) ) ) ) );
 				
 			while (reader.Read())
 			{
@@ -301,7 +301,7 @@ namespace Euphony.Xml
 			{
 				throw new XmlException( "track element missing filename attribute" );
 			}
-			track.Resource = new System.IO.FileInfo( ((DirectoryInfo)cd.GetProperty( "__temp_directory" ).Value).FullName + "\\" + reader.GetAttribute( "filename" ) );
+			track.Resource = new System.IO.FileInfo( ((DirectoryInfo)cd.GetProperty( "__temp_directory" ).Value).FullName + Path.DirectorySeparatorChar + reader.GetAttribute( "filename" ) );
 			track.SetProperty( new StaticProperty( "length", (reader.GetAttribute( "length" ) == null ? 0 : int.Parse( reader.GetAttribute( "length" ) ) ) ) );
 			track.SetProperty( new StaticProperty( "bitrate", (reader.GetAttribute( "bitrate" ) == null ? 0 : int.Parse( reader.GetAttribute( "bitrate" ) ) ) ) );
 			track.SetProperty( new StaticProperty( "size", (reader.GetAttribute( "filesize" ) == null ? 0 : int.Parse( reader.GetAttribute( "filesize" ) ) ) ) );

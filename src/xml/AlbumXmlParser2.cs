@@ -34,7 +34,7 @@ namespace Euphony.Xml
 			string resource = reader.GetAttribute( "resource" );
 			if (resource != null)
 			{
-				album.Resource = new FileInfo( string.Format( "{0}\\{1}", album.Directory.FullName, resource ) );
+				album.Resource = new FileInfo( Path.Combine( album.Directory.FullName, resource ) );
 			}
 
 			album.Artist = reader.GetAttribute( "artist" );
@@ -93,7 +93,7 @@ namespace Euphony.Xml
 			}
 			else
 			{
-				FileInfo file = new FileInfo( album.Directory.FullName + "\\" + resource );
+				FileInfo file = new FileInfo( Path.Combine( album.Directory.FullName, resource ) );
 				if (file.Exists)
 				{
 					entity.SetProperty( new LinkedProperty( name, file ) );
@@ -126,7 +126,7 @@ namespace Euphony.Xml
 			string resource = reader.GetAttribute( "resource" );
 			if (resource != null)
 			{
-				cd.Resource = new FileInfo( string.Format( "{0}\\{1}", album.Directory.FullName, resource ) );
+				cd.Resource = new FileInfo( Path.Combine( album.Directory.FullName, resource ) );
 			}
 
 			if (!reader.IsEmptyElement)
@@ -187,7 +187,7 @@ namespace Euphony.Xml
 			{
 				throw new XmlException( "track element missing resource attribute" );
 			}
-			track.Resource = new FileInfo( string.Format( "{0}\\{1}", album.Directory.FullName, resource ) );
+			track.Resource = new FileInfo( Path.Combine( album.Directory.FullName, resource ) );
 
 			if (!reader.IsEmptyElement)
 			{
@@ -229,7 +229,7 @@ namespace Euphony.Xml
 			{
 				throw new XmlException( "picture element missing resource attribute" );
 			}
-			picture.Resource = new FileInfo( string.Format( "{0}\\{1}", album.Directory.FullName, resource ) );
+			picture.Resource = new FileInfo( Path.Combine( album.Directory.FullName, resource ) );
 
 			if (!reader.IsEmptyElement)
 			{

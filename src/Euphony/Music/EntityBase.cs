@@ -75,7 +75,7 @@ namespace Euphony.Music
 
 		public string GetRelativeResourcePath()
 		{
-			string path =  Resource.FullName.Substring(Album.Resource.Directory.FullName.Length + 1);
+			string path =  Resource.FullName.Substring(Album.Directory.FullName.Length + 1);
 			return path;
 		}
 

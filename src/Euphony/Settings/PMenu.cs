@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
-using Euphony.Plugins;
 
 namespace Euphony.Settings
 {
