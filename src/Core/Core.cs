@@ -511,6 +511,8 @@ namespace Euphony
 		{
 			Process current = Process.GetCurrentProcess();
 			Process[] processes = Process.GetProcessesByName( current.ProcessName );
+			// under mono every other mono program is named after the runtime: find the one running this Euphony.exe
+			if( Type.GetType( "Mono.Runtime" ) != null ) processes = Array.FindAll( Process.GetProcesses(), RunsEuphony );
 
 			//Loop through the running processes in with the same name 
 			foreach( Process process in processes )
@@ -522,6 +524,19 @@ namespace Euphony
 				}
 			}
 			return null;
+		}
+
+		private bool RunsEuphony(Process process)
+		{
+			try
+			{
+				string[] args = File.ReadAllText( "/proc/" + process.Id + "/cmdline" ).Split( '\0' );
+				return process.ProcessName.StartsWith( "mono" ) && Array.Exists( args, arg => Path.GetFileName( arg ) == Path.GetFileName( Location ) );
+			}
+			catch( Exception )
+			{
+				return false;
+			}
 		}
 
 		private void InitializeMusicAndPlugins(object nil)
