@@ -22,9 +22,13 @@ namespace Euphony.Xml
         #region GetXml
         public string GetXml(IMusic music)
         {
-            string ret = "";
-
-            return ret;
+            StringWriter stringWriter = new StringWriter(); 
+            XmlTextWriter writer = new XmlTextWriter(stringWriter);
+            writer.Formatting = Formatting.Indented;
+            WriteXml(music, writer);
+            writer.Flush();
+            writer.Close();
+            return stringWriter.GetStringBuilder().ToString();
         }
 
         public string GetXml(IAlbum album)
@@ -163,9 +167,14 @@ namespace Euphony.Xml
             }
         }
 
-        public void WriteXml(IMusic album, XmlTextWriter writer)
+        public void WriteXml(IMusic music, XmlTextWriter writer)
         {
-            throw new NotImplementedException("sorry");
+            writer.WriteStartElement("music");
+            foreach (IAlbum album in music.Albums)
+                WriteXml(album, writer, XmlOutputType.Cache);
+            foreach (ITrack track in music.Tracks)
+                WriteXml(track, writer);
+            writer.WriteEndElement();
         }
 
         #endregion

@@ -285,7 +285,20 @@ namespace Euphony
 
 	    public void ShowNfo(string filename)
 	    {
-		    throw new NotImplementedException("cannot show nfo, implementation is changing");
+		    // a plain read-only window on its own thread
+		    TextBox text = new TextBox();
+		    text.Multiline = true;
+		    text.ReadOnly = true;
+		    text.ScrollBars = ScrollBars.Both;
+		    text.Dock = DockStyle.Fill;
+		    text.Font = new Font(FontFamily.GenericMonospace, 9);
+		    text.Text = File.ReadAllText(filename, Encoding.GetEncoding(1252));
+
+		    Form form = new Form();
+		    form.Text = "nfo";
+		    form.ClientSize = new Size(640, 480);
+		    form.Controls.Add(text);
+		    new CustomFormThread(form).Start();
 	    }
 
         internal void Initialize()

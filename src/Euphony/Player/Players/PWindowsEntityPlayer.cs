@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 
 namespace Euphony.Player.Players
 {
@@ -15,7 +17,11 @@ namespace Euphony.Player.Players
 
 		protected override void Execute(PlayerCommandPackage package)
 		{
-			throw new System.Exception("not implemented");
+			// invoke player process
+			Process invoked = new Process();
+			invoked.StartInfo.FileName		= new FileInfo(Core.Instance.Settings.Player.Path).FullName;
+			invoked.StartInfo.Arguments		= @"""" + package.Resource + @"""";
+			invoked.Start();
 		}
 	}
 }
