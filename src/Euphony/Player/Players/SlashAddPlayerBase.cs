@@ -24,7 +24,7 @@ namespace Euphony.Player.Players
 			FileInfo player		= new FileInfo(Core.Instance.Settings.Player.Path);
 			string nameShort	= player.Name.Substring(0, player.Name.Length - (player.Extension.Length));
 			bool isRunning		= false;
-			foreach(Process p in Process.GetProcesses()) 
+			foreach(Process p in Process.GetProcessesByName(nameShort)) 
 			{
 				if(nameShort == p.ProcessName)
 					isRunning = true;
