@@ -30,6 +30,8 @@ namespace Euphony.Tests
 		public void PairsWithoutValueAndUnknownPluginsAreOnlyLogged()
 		{
 			_fixture.ProbeCalls.Clear();
+			string logFile = Path.Combine(_fixture.InstallPath, "euphony.log");
+			int logged = File.ReadAllText(logFile).Length;
 			CommandLineHandler handler = new CommandLineHandler();
 
 			handler.HandleCommandLine("Euphony.exe --execute-plugin Probe --plugin-params a=1;b");
@@ -37,7 +39,7 @@ namespace Euphony.Tests
 			handler.HandleCommandLine("Euphony.exe --execute-plugin");
 
 			CoreFixture.WaitFor(() => _fixture.ProbeCalls.Contains("execute:a=1,b="));
-			string log = File.ReadAllText(Path.Combine(_fixture.InstallPath, "euphony.log"));
+			string log = File.ReadAllText(logFile).Substring(logged);
 			Assert.Contains("error in parameters 'a=1;b'", log);
 			Assert.Contains("plugin 'Nope' not found", log);
 		}
