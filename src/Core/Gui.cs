@@ -38,6 +38,7 @@ namespace Euphony
 			_iconIdle = new Icon(Core.Instance.IconIdle, 16, 16);
 			_iconBusy = new Icon(Core.Instance.IconBusy, 16, 16);
 			_iconAck = new Icon(Core.Instance.IconAck, 16, 16);
+			SetBusy();
 		}
 
 		public void RunFunction(EuphonyApi.RunInGuiFunction function)

@@ -56,6 +56,22 @@ namespace Euphony.Tests
 		}
 
 		[Fact]
+		public void TrayWindowIsMadeWhereTheGuiIsMade()
+		{
+			// under mono the tray window's clicks go to the thread that made it, which must be the gui thread
+			Gui gui = new Gui(null);
+			Control window = (Control)CoreFixture.Private(CoreFixture.Private(gui, "notifyIcon"), "window");
+			try
+			{
+				Assert.True(window.IsHandleCreated);
+			}
+			finally
+			{
+				gui.Dispose();
+			}
+		}
+
+		[Fact]
 		public void DoubleClickRunsTheConfiguredPlugin()
 		{
 			_fixture.ProbeCalls.Clear();
