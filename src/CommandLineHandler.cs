@@ -55,7 +55,7 @@ namespace Euphony
 		private void ExecutePlugin(string pluginName, string parameters)
 		{
 			PluginParams pluginParams = new PluginParams();			
-			string[] paramSplit = parameters.Split(';');
+			string[] paramSplit = parameters.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 			
 			if(paramSplit.Length > 0)
 			{

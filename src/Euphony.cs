@@ -129,6 +129,7 @@ namespace Euphony
 			string shortName = _pluginFile.Name.Replace(".dll", "");
 
 			_domain = AppDomain.CreateDomain(shortName + " Domain", null, ads);
+			AppDomain.Unload(_domain);
 			_domain = AppDomain.CurrentDomain;
 
 			//create an instance of our RemotePluginLoader
@@ -167,6 +168,7 @@ namespace Euphony
 				catch (Exception ex)
 				{
 					MessageBox.Show(ex.ToString());
+					throw;
 				}
 
 				//call plugins Initialize
@@ -315,7 +317,7 @@ namespace Euphony
 				//check if class derives from plugin class
 				if (type.BaseType == typeof(EuphonyApi.Plugin))
 				{
-					if (className == null || (className != null && type.FullName.EndsWith(className)))
+					if (className == null || (className != null && ("." + type.FullName).EndsWith("." + className)))
 					{
 						//return new instance of plugin class (supporting multiple plugins in same dll)
 						return (EuphonyApi.Plugin)Activator.CreateInstance(type);

@@ -20,7 +20,7 @@ namespace Euphony.Settings
 			{
 				ReadXml( this._filename );
 			}
-			catch (Exception)
+			catch (FileNotFoundException)
 			{
 				Euphony.Core.Instance.Logger.Warn( "settings.xml not found, proceeding with defaults" );
 			}
@@ -153,7 +153,7 @@ namespace Euphony.Settings
 		{
 			foreach (Euphony.Settings.settings.CategoryRow cat in Categories.GetCategoryRows())
 			{
-				if (path.ToLower().StartsWith( cat.Location.ToLower() ))
+				if ((path.ToLower() + Path.DirectorySeparatorChar).StartsWith( cat.Location.ToLower().TrimEnd( Path.DirectorySeparatorChar ) + Path.DirectorySeparatorChar ))
 				{
 					return cat;
 				}

@@ -160,7 +160,7 @@ namespace Euphony.Xml
                     {
                         writer.WriteStartElement("property");
                         writer.WriteAttributeString("name", p.Name);
-                        writer.WriteString(p.Value.ToString());
+                        writer.WriteString(Convert.ToString(p.Value));
                         writer.WriteEndElement();
                     }
                 }
@@ -182,19 +182,23 @@ namespace Euphony.Xml
         
         public void WriteXml(IAlbum album, string filename)
         {
-            StreamWriter writer = new StreamWriter(filename, false, System.Text.Encoding.Unicode);
-            writer.AutoFlush = false;
-            writer.Write(GetXml(album));
-            writer.Flush();
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(filename, false, System.Text.Encoding.Unicode))
+            {
+                writer.AutoFlush = false;
+                writer.Write(GetXml(album));
+                writer.Flush();
+                writer.Close();
+            }
         }
         
         public void WriteXml(IMusic music, string filename)
         {
-            StreamWriter writer = new StreamWriter(filename, false);
-            writer.Write(GetXml(music));
-            writer.Flush();
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(filename, false))
+            {
+                writer.Write(GetXml(music));
+                writer.Flush();
+                writer.Close();
+            }
         }
         #endregion
 

@@ -280,6 +280,7 @@ namespace Euphony
 
 				    this.ShowNfo(tempFile);
 			    }
+			    File.Delete(tempFile);
 		    }
 	    }
 
@@ -568,7 +569,7 @@ namespace Euphony
 			    errText += Environment.NewLine + "these entities were ignored; please fix ASAP.";
 			    MessageBox.Show(errText, "errors encountered while reading music", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 		    }
-            this._xmlManager.WriteXml(_music, @"c:\music.xml");
+            this._xmlManager.WriteXml(_music, Path.Combine(InstallPath, "music.xml"));
 		    int ended = Environment.TickCount;
 		    this.Logger.Info(
                 "music loaded in " + ((ended - started)/1000.0) + " seconds, " +

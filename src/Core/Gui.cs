@@ -105,12 +105,12 @@ namespace Euphony
 
             bool iters = true; // will be set to false when all elements in settings has been traversed
             bool usedSep = false;
-            for (int index = 0; iters == true; )
+            for (int index = 0; iters == true; index++)
             {
                 iters = false;
                 foreach (Euphony.Settings.settings.MenuItemRow row in Core.Instance.Settings.Menu.GetMenuItemRows())
                 {
-                    if (row.Position != index++) continue;
+                    if (row.Position != index) continue;
 
                     iters = true;
 

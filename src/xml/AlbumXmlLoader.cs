@@ -30,8 +30,15 @@ namespace Euphony.Xml
 			fileReader.WhitespaceHandling = WhitespaceHandling.Significant;
 			fileReader.XmlResolver = null;
 
-			EuphonyApi.Music.IAlbum album = LoadAlbumXml( fileReader, file.Directory, options );
-			fileReader.Close();
+			EuphonyApi.Music.IAlbum album;
+			try
+			{
+				album = LoadAlbumXml( fileReader, file.Directory, options );
+			}
+			finally
+			{
+				fileReader.Close();
+			}
 
 			return album;
 		}
@@ -74,6 +81,10 @@ namespace Euphony.Xml
 					Euphony.Core.Instance.Logger.Debug( "using parser '{0}'", parser.ToString() );
 					album = parser.ParseAlbumXml( albumDirectory, reader );
 				}
+			}
+			if (album == null)
+			{
+				throw new XmlException( "album version '" + albumXmlVersion + "' not supported" );
 			}
 
 			Euphony.Core.Instance.Logger.Debug( "AlbumXmlLoader - Album '{0} - {1}' loaded successfully!", album.Artist, album.Title );
@@ -126,7 +137,7 @@ namespace Euphony.Xml
 			{
 				foreach (Euphony.Music.Picture picture in album.Pictures)
 				{
-					if (picture.Name == album.GetProperty( EuphonyApi.Music.PropertyName.defaultPicture ).Value.ToString())
+					if (picture.Name == Convert.ToString( album.GetProperty( EuphonyApi.Music.PropertyName.defaultPicture ).Value ))
 					{
 						pc.Set( album, new EuphonyApi.Music.Property( EuphonyApi.Music.PropertyName.coverPicture, picture ) );
 					}

@@ -115,20 +115,23 @@ namespace Euphony.Xml
 
 		private void LoadAlbumInfo( XmlTextReader reader, Euphony.Music.Album album )
 		{
-			while (!reader.IsEmptyElement && reader.Read())
+			if (reader.IsEmptyElement)
+			{
+				return;
+			}
+
+			while (reader.Read())
 			{
 				if (reader.NodeType == XmlNodeType.Element)
 				{
 					switch (reader.Name)
 					{
 						case "label":
-							reader.Read();
-							album.SetProperty( new StaticProperty( "label", reader.Value ) );
+							album.SetProperty( new StaticProperty( "label", reader.ReadString() ) );
 							break;
 
 						case "year":
-							reader.Read();
-							album.SetProperty( new StaticProperty( "year", reader.Value ) );
+							album.SetProperty( new StaticProperty( "year", reader.ReadString() ) );
 							break;
 
 						case "item":
@@ -156,12 +159,12 @@ namespace Euphony.Xml
 
 			
 			value = null;
-			reader.Read();
+			if (!reader.IsEmptyElement) reader.Read();
 			if (reader.NodeType == XmlNodeType.Text)
 			{
 				value = reader.Value;
 			}
-			else
+			else if (reader.Name != "item")
 			{
 				int lineCount = 0;
 				do

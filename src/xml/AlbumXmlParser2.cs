@@ -87,9 +87,7 @@ namespace Euphony.Xml
 			resource = reader.GetAttribute( "resource" );
 			if (resource == null)
 			{
-				reader.Read();
-				entity.SetProperty( new StaticProperty( name, reader.Value ) );
-				reader.Read();
+				entity.SetProperty( new StaticProperty( name, reader.ReadString() ) );
 			}
 			else
 			{

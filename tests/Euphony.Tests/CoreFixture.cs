@@ -37,6 +37,7 @@ namespace Euphony.Tests
 			PlayerLog = Path.Combine(Root, "player.log");
 			Environment.SetEnvironmentVariable("EUPHONY_PLAYER_LOG", PlayerLog);
 			Write(Path.Combine(InstallPath, "settings.xml"), string.Format(Settings, FindPlayer(), MusicPath));
+			File.Delete(Path.Combine(InstallPath, "music.xml"));
 
 			Core.CreateInstance();
 			Core.Instance.Initialize();
@@ -51,7 +52,7 @@ namespace Euphony.Tests
 	<property name=""nfo"" resource=""info.nfo"" />
 	<picture name=""front"" resource=""front.jpg"" />
 	<cd number=""1"" resource=""cd1.m3u"">
-		<track number=""1"" artist=""Miles Davis"" title=""So What"" resource=""01 So What.mp3""><property name=""length"">562</property></track>
+		<track number=""1"" artist=""Miles Davis"" title=""So What"" resource=""01 So What.mp3""><property name=""length"">562</property><property name=""comment"" /></track>
 		<track number=""2"" artist=""Miles Davis"" title=""Freddie Freeloader"" resource=""02 Freddie Freeloader.mp3""><property name=""length"">586</property></track>
 	</cd>
 	<cd number=""2"" resource=""cd2.m3u"">
@@ -61,7 +62,7 @@ namespace Euphony.Tests
 
 		public const string AlbumV1 = @"<?xml version=""1.0"" encoding=""utf-8""?>
 <album artist=""John Coltrane"" title=""Blue Train"">
-	<info><label>Blue Note</label><year>1957</year></info>
+	<info><item attribute=""genre"" /><label>Blue Note</label><year>1957</year></info>
 	<art default=""front""><picture name=""front"" width=""500"" height=""500"" filename=""front.jpg"" /></art>
 	<cd number=""1"" directoryname=""cd1"">
 		<track number=""1"" artist=""John Coltrane"" title=""Blue Train"" filename=""01 Blue Train.mp3"" length=""643"" />

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -157,6 +158,22 @@ namespace Euphony.Tests
 			Assert.Equal(new[] { "music:True,False", "music:False,True" }, _fixture.ProbeCalls.Cast<string>());
 			Assert.Equal(2, Core.Instance.DefaultPropertyController.GetInt(Core.Instance.Music, PropertyName.NUM_ALBUMS));
 			Assert.Equal(2, Core.Instance.FindCategoryByName("Jazz").Albums.Count);
+
+			// a reload waits while the music is locked
+			_fixture.ProbeCalls.Clear();
+			System.IDisposable held = Core.Instance.Music.Lock();
+			try
+			{
+				Core.Instance.ReloadMusic();
+				CoreFixture.WaitFor(() => _fixture.ProbeCalls.Contains("music:True,False"));
+				Thread.Sleep(500);
+				Assert.DoesNotContain("music:False,True", _fixture.ProbeCalls.Cast<string>());
+			}
+			finally
+			{
+				held.Dispose();
+			}
+			CoreFixture.WaitFor(() => _fixture.ProbeCalls.Contains("music:False,True"));
 		}
 
 		[Fact]

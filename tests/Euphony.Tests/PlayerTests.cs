@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Xunit;
 
 using EuphonyApi.Music;
@@ -48,6 +50,8 @@ namespace Euphony.Tests
 			string[] lines = Play("Foobar", 2, () => Core.Instance.Player.Execute(PlayerCommand.PLAY, _fixture.Album("Kind of Blue")));
 
 			Assert.Equal(new[] { "/ADD " + Music("a1", "cd2.m3u"), Music("a1", "cd1.m3u") }, lines);
+			// the player's thread does not keep the process alive
+			Assert.True(((Thread)typeof(PlayerBase).GetField("_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Core.Instance.Player)).IsBackground);
 		}
 
 		[Fact]

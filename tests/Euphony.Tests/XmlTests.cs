@@ -27,6 +27,8 @@ namespace Euphony.Tests
 		[Fact]
 		public void MusicExportReadsBackAlbumByAlbum()
 		{
+			// written at the start beside Euphony.exe
+			Assert.Contains("title=\"Kind of Blue\"", File.ReadAllText(Path.Combine(_fixture.InstallPath, "music.xml")));
 			XmlTextReader reader = new XmlTextReader(new StringReader(Core.Instance.XmlManager.GetXml(Core.Instance.Music)));
 			reader.WhitespaceHandling = WhitespaceHandling.None;
 			reader.MoveToContent();

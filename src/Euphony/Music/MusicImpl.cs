@@ -61,7 +61,7 @@ namespace Euphony
 
 		public bool IsLocked
 		{
-			get { return _rwLock.IsWriterLockHeld; }
+			get { return _rwLock.IsReaderLockHeld; }
 		}
 
 		public EntityCollection Search(EntityType type)
@@ -89,7 +89,7 @@ namespace Euphony
 		{
 			try
 			{
-				_rwLock.AcquireWriterLock(0);
+				_rwLock.AcquireWriterLock(-1);
 			}
 			catch(ApplicationException)
 			{

@@ -16,6 +16,7 @@ namespace Euphony.Player
 		{
 			_queue	= new PlayerQueue();
 			_thread = new Thread(new ThreadStart(Run));
+			_thread.IsBackground = true;
 			_thread.Start();
 		}
 

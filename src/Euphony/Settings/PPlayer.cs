@@ -155,6 +155,7 @@ namespace Euphony.Settings
 
 			if(ofd.ShowDialog() != DialogResult.Cancel)
 				tbPlayerPath.Text = ofd.FileName.ToLower();
+			ofd.Dispose();
 		}
 	}
 }

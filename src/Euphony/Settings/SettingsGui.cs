@@ -92,6 +92,10 @@ namespace Euphony.Settings
 		{
 			// the plugins' pages outlive this window
 			pnlPage.Controls.Clear();
+			foreach (SettingsPage page in _pages)
+			{
+				if (page is EuphonySettingsPage) page.Dispose();
+			}
 			base.OnClosed(e);
 		}
 

@@ -25,7 +25,8 @@ namespace Euphony.Player.Players
 				{
 					for(int i = 0; i < album.CDs.Count; i++)
 					{
-						resources.Add(((ICD)album.CDs[i]).Resource.FullName);
+						if(((ICD)album.CDs[i]).Resource != null)
+							resources.Add(((ICD)album.CDs[i]).Resource.FullName);
 					}
 				}
 				return resources;

@@ -22,6 +22,7 @@ namespace Euphony.Player.Players
 			invoked.StartInfo.FileName		= new FileInfo(Core.Instance.Settings.Player.Path).FullName;
 			invoked.StartInfo.Arguments		= @"""" + package.Resource + @"""";
 			invoked.Start();
+			invoked.Dispose();
 		}
 	}
 }

@@ -28,6 +28,7 @@ namespace Euphony.Player.Players
 			{
 				if(nameShort == p.ProcessName)
 					isRunning = true;
+				p.Dispose();
 			}
 
 			// invoke player process
@@ -40,12 +41,13 @@ namespace Euphony.Player.Players
 			{
 				// wait for player to come up, so the next command would not start another instance
 				// this is no guarantee though. kinda hacky...
-				if(isRunning)
+				if(!isRunning)
 					invoked.WaitForExit(1000);
 			}
 			catch(Exception)
 			{
 			}
+			invoked.Dispose();
 		}
 	}
 }
