@@ -32,7 +32,7 @@ namespace Euphony.Player
 					_instance = new PlayerFactory();
 					_instance.Add(new PFoobar());
 					_instance.Add(new PWinamp());
-					_instance.Add(new PWindowsEntityPlayer());
+					_instance.Add(new PWindowsMediaPlayer());
 				}
 				return _instance; 
 			}

@@ -7,7 +7,7 @@ namespace Euphony.Player.Players
 	/// <summary>
 	/// mmm... right. Windows.
 	/// </summary>
-	public class PWindowsEntityPlayer : PlayerBase
+	public class PWindowsMediaPlayer : PlayerBase
 	{
 		public override string GetName()
 		{
