@@ -21,7 +21,7 @@ namespace Euphony
 		private string _id = null;
 		private ArrayList _supportedParams = null;
 
-		#region ip overrides
+		#region IPluginProxy implementation
 		public FileInfo File
 		{
 			get { return _pluginFile; }

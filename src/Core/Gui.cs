@@ -320,7 +320,7 @@ namespace Euphony
             item.Execute();
         }
 
-        private void FormClosed(object sendet, EventArgs e)
+        private void FormClosed(object sender, EventArgs e)
         {
             this._settingsGui.Dispose();
             this._settingsGui = null;

@@ -78,10 +78,9 @@ namespace IPChecker {
 			//Retrieve the IPAddress of the remote client and store it in the call context.
 			if (_next!= null)
 			{
-				object d1 = requestHeaders["IPAddress"];
-				string d2 = requestHeaders["__IPAddress"].ToString();
+				string ipAddress = requestHeaders["__IPAddress"].ToString();
 				
-				CallContext.SetData("ClientIPAddress",  d2);
+				CallContext.SetData("ClientIPAddress",  ipAddress);
 				ServerProcessing result = _next.ProcessMessage(sinkStack,
 																requestMsg,
 																requestHeaders,

@@ -188,25 +188,25 @@ namespace Euphony.Xml
 			album.SetProperty( new StaticProperty( key, value ) );
 		}
 
-		private string AddToString( string s1, string s2, int i )
+		private string AddToString( string text, string line, int lineNumber )
 		{
-			if (s2 == null || s2.Length < 1)
+			if (line == null || line.Length < 1)
 			{
-				if (i > 0)
+				if (lineNumber > 0)
 				{
-					s1 += System.Environment.NewLine;
+					text += System.Environment.NewLine;
 				}
 			}
 			else
 			{
-				if (i > 0)
+				if (lineNumber > 0)
 				{
-					s1 += System.Environment.NewLine;
+					text += System.Environment.NewLine;
 				}
-				s1 += s2;
+				text += line;
 			}
 
-			return s1;
+			return text;
 		}
 
 		private void LoadAlbumArt( XmlTextReader reader, Euphony.Music.Album album )

@@ -76,17 +76,17 @@ namespace Euphony.Settings
 			foreach(settings.MenuItemHiddenRow row in _settings.Menu.GetMenuItemHiddenRows())
 				row.Delete();
 
-			settings.MenuItemHiddenRow item2Row;
+			settings.MenuItemHiddenRow hiddenRow;
 
 			foreach(EuphonyMenuItem mnuItem in cbHiddenPlugins.Items)
 			{
-				item2Row = _settings.MenuItemHiddenRows.NewMenuItemHiddenRow();
-				item2Row.Type = mnuItem.Type.ToString().ToLower();
+				hiddenRow = _settings.MenuItemHiddenRows.NewMenuItemHiddenRow();
+				hiddenRow.Type = mnuItem.Type.ToString().ToLower();
 				if(mnuItem.Type == EuphonyMenuItemType.PLUGIN)
-					item2Row.Id = mnuItem.Id;
+					hiddenRow.Id = mnuItem.Id;
 
-				item2Row.MenuRow = this._settings.Menu;
-				this._settings.MenuItemHiddenRows.AddMenuItemHiddenRow(item2Row);
+				hiddenRow.MenuRow = this._settings.Menu;
+				this._settings.MenuItemHiddenRows.AddMenuItemHiddenRow(hiddenRow);
 				
 				i++;
 			}

@@ -27,7 +27,7 @@ namespace Euphony.Music.Visitors
 		{
 		}
 
-		public void Visit(IPicture pictue)
+		public void Visit(IPicture picture)
 		{
 		}
 
