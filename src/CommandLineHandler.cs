@@ -173,7 +173,7 @@ namespace Euphony
 			for(int i = 0; i < strList.Count; i++)
 			{
 				matches[i] = (string)strList[i];
-			    System.Console.WriteLine("Match: '{0}'", (string)strList[i]);
+			    System.Console.WriteLine("Match: '{0}'", strList[i]);
 			}
 		    
 			return matches;

@@ -21,7 +21,7 @@ namespace Euphony.Music
 
 		public void Accept(IEntityVisitor visitor)
 		{
-            visitor.Visit((IAlbum)this);
+            visitor.Visit(this);
 		}
 
 		public string Artist

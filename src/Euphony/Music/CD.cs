@@ -15,7 +15,7 @@ namespace Euphony.Music
 
 		public void Accept(IEntityVisitor visitor)
 		{
-			visitor.Visit((ICD)this);;
+			visitor.Visit(this);
 		}
 
 		public string Title

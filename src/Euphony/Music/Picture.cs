@@ -13,7 +13,7 @@ namespace Euphony.Music
 
 		public void Accept(IEntityVisitor visitor)
 		{
-            visitor.Visit((IPicture)this);
+            visitor.Visit(this);
 		}
 
 		public string Name

@@ -15,7 +15,7 @@ namespace Euphony.Music
 
 		public void Accept(IEntityVisitor visitor)
 		{
-            visitor.Visit((ITrack)this);
+            visitor.Visit(this);
 		}
 
 		public virtual string Artist

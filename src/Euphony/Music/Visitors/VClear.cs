@@ -76,17 +76,17 @@ namespace Euphony.Music.Visitors
 
 		private void ClearEntity(IEntity entity)
 		{
-			((ArrayList)entity.Entities).Clear();
+			entity.Entities.Clear();
 
 			switch( entity.EntityType )
 			{
 				case EntityType.ALBUM:
-					((ArrayList)((Album)entity).CDs).Clear();
-					((ArrayList)((Album)entity).Pictures).Clear();
+					((Album)entity).CDs.Clear();
+					((Album)entity).Pictures.Clear();
 					break;
 				
 				case EntityType.CD:
-					((ArrayList)((CD)entity).Tracks).Clear();
+					((CD)entity).Tracks.Clear();
 					break;
 			}
 

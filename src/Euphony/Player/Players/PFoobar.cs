@@ -16,7 +16,7 @@ namespace Euphony.Player.Players
 				IAlbum album = entity as IAlbum;
 				System.Collections.ArrayList resources = new System.Collections.ArrayList();
 				
-				if(((ICD)album.CDs[0]).Resource == null)
+				if(album.CDs[0].Resource == null)
 				{
 					Core.Instance.Logger.Warn("cd is missing resource, reverting to album resource");
 					resources.Add(album.Resource.FullName);
@@ -25,8 +25,8 @@ namespace Euphony.Player.Players
 				{
 					for(int i = 0; i < album.CDs.Count; i++)
 					{
-						if(((ICD)album.CDs[i]).Resource != null)
-							resources.Add(((ICD)album.CDs[i]).Resource.FullName);
+						if(album.CDs[i].Resource != null)
+							resources.Add(album.CDs[i].Resource.FullName);
 					}
 				}
 				return resources;
