@@ -55,7 +55,7 @@ namespace Euphony
 		{
 			Core.Instance.Logger.Debug("acquiring read-lock");
 			
-			_rwLock.AcquireReaderLock(-1);
+			_rwLock.AcquireReaderLock(Timeout.Infinite);
 			return new AutoReleaseReaderLock(_rwLock);
 		}
 
@@ -89,7 +89,7 @@ namespace Euphony
 		{
 			try
 			{
-				_rwLock.AcquireWriterLock(-1);
+				_rwLock.AcquireWriterLock(Timeout.Infinite);
 			}
 			catch(ApplicationException)
 			{

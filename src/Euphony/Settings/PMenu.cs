@@ -345,7 +345,7 @@ namespace Euphony.Settings
 			if(e.Button == MouseButtons.Left)
 			{
 				int i = this.lbMenu.IndexFromPoint(e.X, e.Y);
-				if(i != -1)
+				if(i != ListBox.NoMatches)
 				{
 					this._index = i;
 					this._dragging = true;
@@ -360,7 +360,7 @@ namespace Euphony.Settings
 				ListBox lb = sender as ListBox;
 				int hitIndex = lb.IndexFromPoint(e.X, e.Y);
 				
-				if(hitIndex != -1)
+				if(hitIndex != ListBox.NoMatches)
 				{
 					//check if the item is in the selection list. if yes, don't change the selection
 					foreach(object obj in lb.SelectedItems)
@@ -383,7 +383,7 @@ namespace Euphony.Settings
 				int i = this.lbMenu.IndexFromPoint(e.X, e.Y);
 				
 				//if the position has changed
-				if(this._index != i && i != -1)
+				if(this._index != i && i != ListBox.NoMatches)
 				{
 					SwapItems(this._index, i);
 
