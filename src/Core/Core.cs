@@ -250,8 +250,7 @@ namespace Euphony
 	    {
 		    get
 		    {
-			    string loc = Assembly.GetExecutingAssembly().Location;
-			    return loc;
+			    return Assembly.GetExecutingAssembly().Location;
 		    }
 	    }
 

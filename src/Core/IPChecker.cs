@@ -81,15 +81,13 @@ namespace IPChecker {
 				string ipAddress = requestHeaders["__IPAddress"].ToString();
 				
 				CallContext.SetData("ClientIPAddress",  ipAddress);
-				ServerProcessing result = _next.ProcessMessage(sinkStack,
+				return _next.ProcessMessage(sinkStack,
 																requestMsg,
 																requestHeaders,
 																requestStream,
 																out responseMsg,
 																out responseHeaders,
 																out responseStream);
-
-				return result;
 			}
 			else
 			{

@@ -75,8 +75,7 @@ namespace Euphony.Music
 
 		public string GetRelativeResourcePath()
 		{
-			string path =  Resource.FullName.Substring(Album.Directory.FullName.Length + 1);
-			return path;
+			return Resource.FullName.Substring(Album.Directory.FullName.Length + 1);
 		}
 
 		public IEntity Parent

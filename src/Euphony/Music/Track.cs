@@ -55,7 +55,7 @@ namespace Euphony.Music
 
 		public bool IsOrphan
 		{
-			get { return (Parent == null) ? true : false; }
+			get { return Parent == null; }
 		}
 	}
 }

@@ -6,14 +6,12 @@ namespace Euphony.Music.Visitors
 	{
 		public override void Visit(IAlbum album)
 		{
-			int key = (album.Artist + album.Title).GetHashCode();
-			album.Key = key;
+			album.Key = (album.Artist + album.Title).GetHashCode();
 		}
 
 		public override void Visit(ICD cd)
 		{
-			int key = (cd.Parent.Key.ToString() + cd.Number.ToString()).GetHashCode();
-			cd.Key = key;
+			cd.Key = (cd.Parent.Key.ToString() + cd.Number.ToString()).GetHashCode();
 		}
 
 		public override void Visit(ITrack track)
@@ -32,8 +30,7 @@ namespace Euphony.Music.Visitors
 
 		public override void Visit(IPicture picture)
 		{
-			int key = (picture.Parent.Key.ToString() + picture.Name).GetHashCode();
-			picture.Key = key;
+			picture.Key = (picture.Parent.Key.ToString() + picture.Name).GetHashCode();
 		}
 	}
 }
