@@ -339,10 +339,10 @@ namespace Euphony
 			{
 				//euphony 1.2.1
 				//no security at all - run euphony at full trust
-				System.Security.PermissionSet param = new System.Security.PermissionSet(
+				System.Security.PermissionSet fullTrust = new System.Security.PermissionSet(
 					System.Security.Permissions.PermissionState.Unrestricted);
 
-				param.Demand();
+				fullTrust.Demand();
 
 				// At this point you can do the things
 				// that need the full trust permission.
