@@ -208,12 +208,24 @@ namespace Euphony
 		
 		public void SetBusy()
 		{
+			if (this.InvokeRequired)
+			{
+				this.Invoke(new EuphonyApi.RunInGuiFunction(SetBusy));
+				return;
+			}
+
 			notifyIcon.Icon = this._iconBusy;
 			notifyIcon.Text = "euphony " + Core.Instance.Version + " (busy)";
 		}
 
 		public void SetIdle()
 		{
+			if (this.InvokeRequired)
+			{
+				this.Invoke(new EuphonyApi.RunInGuiFunction(SetIdle));
+				return;
+			}
+
 			notifyIcon.Icon = _iconIdle;
 			notifyIcon.Text = "euphony " + Core.Instance.Version;
 		}
